@@ -67,9 +67,14 @@ namespace AppServer
             }
         }
 
+        static string Line(object[] record)
+        {
+            return string.Join("|", record);
+        }
+
         static string Text(IEnumerable<object[]> records)
         {
-            return string.Join("\n", records.Select(r => string.Join("|", r)));
+            return string.Join("\n", records.Select(Line));
         }
 
         void CheckSession()
@@ -155,7 +160,7 @@ namespace AppServer
             {
                 int changed;
                 var records = Run(Convert.ToString(pDataIN[0]), pDataIN.Skip(1), out changed);
-                pDataOUT = changed == -1 ? records.Select(r => (object)string.Join("|", r)).ToArray() : new object[] { changed };
+                pDataOUT = changed == -1 ? records.Select(r => (object)Line(r)).ToArray() : new object[] { changed };
                 pStError = "";
                 return 0;
             }
