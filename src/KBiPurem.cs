@@ -61,8 +61,11 @@ namespace KBiPuremBD
             this.g_valueA = valueA;
             this.g_valueB = valueB;
 
-            // The old channel is replaced without being closed or aborted.
+            // The old channel is aborted once the new one is built, so its connection is released.
+            ServiceReference.IKBiPuremWCF previous = com;
             com = new ServiceWrapper<ServiceReference.IKBiPuremWCF>(valueA, valueB).Channel;
+            if (previous != null)
+                ((System.ServiceModel.IClientChannel)previous).Abort();
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
@@ -347,18 +350,17 @@ namespace KBiPuremBD
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                // A communication failure is reported by return value, with 0 and the error text,
-                // rather than as an exception. InicializaServer treats 0 as success, so a failed
-                // re-login there goes unnoticed and the retry proceeds.
+                // A communication failure is reported by return value, with 1 and the error text,
+                // rather than as an exception, so InicializaServer sees a failed re-login.
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
