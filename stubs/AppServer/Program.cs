@@ -23,8 +23,8 @@ namespace AppServer
 
         static void Main(string[] args)
         {
-            Start(int.Parse(args[0]));
-            Console.WriteLine("AppServer listening at net.tcp://localhost:" + args[0] + "/IKBiPuremWCF");
+            var host = Start(int.Parse(args[0]));
+            Console.WriteLine("AppServer listening at " + host.Description.Endpoints[0].Address);
             Thread.Sleep(Timeout.Infinite);
         }
     }
