@@ -28,8 +28,8 @@ namespace KBiPuremBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_server;
+        string g_port;
 
         /// <summary>
         /// Shown to the user in place of the WCF text when a call times out or the channel drops on
@@ -44,7 +44,7 @@ namespace KBiPuremBD
         void InicializaServer()
         {
             //recrea el canal y `programlogin()`
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_port);
             // A login result of 1 is treated as failure here, and the server's error text becomes
             // the COMException message. ProgramLogin also overwrites g_data_in with the same
             // value, so repeated reconnects keep the original login data.
@@ -56,14 +56,14 @@ namespace KBiPuremBD
         /// Must be called before any other method. It stores both values so InicializaServer can
         /// rebuild an identical channel later.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string port)
         {
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
+            this.g_server = server;
+            this.g_port = port;
 
             // The old channel is aborted once the new one is built, so its connection is released.
             ServiceReference.IKBiPuremWCF previous = com;
-            com = new ServiceWrapper<ServiceReference.IKBiPuremWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<ServiceReference.IKBiPuremWCF>(server, port).Channel;
             if (previous != null)
                 ((System.ServiceModel.IClientChannel)previous).Abort();
         }

@@ -3,16 +3,16 @@ namespace KactusDiscovery
     using System.ServiceModel;
 
     /// <summary>
-    /// Builds the sessionful net.tcp channel to the application server at host valueA, port valueB.
+    /// Builds the sessionful net.tcp channel to the application server at net.tcp://server:port/.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string server, string port)
         {
             var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                "net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name);
+                "net.tcp://" + server + ":" + port + "/" + typeof(T).Name);
             Channel = factory.CreateChannel();
         }
     }
