@@ -325,7 +325,7 @@ namespace KBiPuremBD
             }
         }
 
-        //AdiCioneS
+        //Adiciones
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
         {
             object[] mp_data_out;
